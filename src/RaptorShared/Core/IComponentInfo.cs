@@ -1,0 +1,9 @@
+namespace Raptor.Core
+{
+    public interface IComponentInfo
+    {
+        string Name { get; }
+
+        string About { get; }
+    } //IComponentInfo
+}

@@ -1,0 +1,10 @@
+namespace Raptor.Shared
+{
+    public enum ActionOnCompleteAll
+    {
+        ShutDown,
+        Hibernate,
+        StandBy,
+        NoAction
+    } //ActionOnCompleteAll
+}

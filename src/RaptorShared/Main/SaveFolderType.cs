@@ -1,0 +1,9 @@
+namespace Raptor.Shared
+{
+    public enum SaveFolderType
+    {
+        MyDocuments,
+        LastSelected,
+        Custom
+    } //SaveFolderType
+}

@@ -1,0 +1,7 @@
+namespace Raptor.Shared
+{
+    public enum StatusPanelState
+    {
+        Blue, Green, Orange, Red
+    }
+}

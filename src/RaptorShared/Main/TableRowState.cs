@@ -1,0 +1,11 @@
+namespace Raptor.Shared
+{
+    public enum TableRowState
+    {
+        Downloading,
+        Waiting,
+        Stopped,
+        Completed,
+        Error
+    }
+}

@@ -1,0 +1,7 @@
+namespace Raptor.Settings
+{
+    public interface IStringKey
+    {
+        string Key { get; }
+    } //IStringKey
+}

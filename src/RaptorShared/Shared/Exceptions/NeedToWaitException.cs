@@ -1,0 +1,4 @@
+namespace Raptor.Shared
+{
+    using System.Security.Permissions;
+}
