@@ -69,6 +69,7 @@ namespace Raptor.Shared
         private NeedToWaitException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
+            _time = (TimeSpan)info.GetValue("WaitingTime", typeof(TimeSpan));
         }
 
         public NeedToWaitException(string message, Exception innerException)
