@@ -33,9 +33,13 @@ namespace Microsoft.DirectX.AudioVideoPlayback
 
         public void Open(string fileName, bool autoPlay)
         {
-            if (!File.Exists(fileName))
+            try
             {
-                throw new DirectXException("Can't open " + fileName);
+                File.OpenRead(fileName).Close();
+            }
+            catch (IOException e)
+            {
+                throw new DirectXException(e.Message);
             }
 
             if (autoPlay)
