@@ -37,7 +37,7 @@ namespace Raptor.Core
 				}
 			}
 		}
-		private TableRowsCollection items;
+		private TableRowsCollection items = new TableRowsCollection();
 
 		private bool errorsReloaded = false;
 

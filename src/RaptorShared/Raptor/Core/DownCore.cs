@@ -314,6 +314,8 @@ namespace Raptor.Core
                     RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, "Downloading"));
 
                 downloader = new AsyncDownloader();
+                downloader.Proxy = RaptorSettings.Connection.Proxy;
+                downloader.WebHeaders = plugin.WebHeaders;
                 downloader.DownloadCompleted += OnDownloadFileCompleted;
                 downloader.ProgressChanged += OnDownloadProgressChanged;
 
