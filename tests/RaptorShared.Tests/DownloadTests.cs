@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Raptor.Core;
 using Raptor.Examples;
 using Raptor.Settings;
@@ -203,6 +205,20 @@ namespace Raptor.Tests
             Assert.Equal(new[] { TableRowState.Completed }, Statuses());
             Assert.StartsWith("GET http://raptor.invalid/files/p.bin ", Server.Requests[0]);
             Assert.Equal(Server.Files["/files/p.bin"], File.ReadAllBytes(Path.Combine(Downloads, "p.bin")));
+        }
+
+        [Fact]
+        public void ExitStopsTheEnginesThreadAndSavesTheList()
+        {
+            Server.Files["/slow/a.bin"] = Content(1000, 1);
+            Thread manager = (Thread)typeof(DownCore).GetField("_thrManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RaptorCore.DownCore);
+            RaptorCore.MainTable.AddDownloads(Links("/slow/a.bin"), true, false);
+            WaitUntil(() => Server.RequestsFor("/slow/a.bin").Count == 1);
+            File.Delete("List.xml");
+
+            RaptorCore.Exit();
+            Assert.True(manager.Join(5000));
+            Assert.Contains(Server.Link("/slow/a.bin"), File.ReadAllText("List.xml"));
         }
 
         [Fact]
