@@ -38,6 +38,8 @@ namespace Raptor.Tests
 
         public override void Dispose()
         {
+            // Held answers end first: Mono can't abort a thread blocked in a socket read.
+            Server.Release.Set();
             base.Dispose();
             Server.Dispose();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Raptor.Core;
@@ -32,7 +33,18 @@ namespace Raptor.Tests
 
         public virtual void Dispose()
         {
+            DownCore core = (DownCore)typeof(RaptorCore).GetField("_dCore", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             RaptorCore.Exit();
+            if (core != null)
+            {
+                // Let the engine's threads end before the next test cleans the registry.
+                foreach (string name in new string[] { "_thrManager", "_workThread" })
+                {
+                    Thread thread = (Thread)typeof(DownCore).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(core);
+                    if (thread != null)
+                        thread.Join(5000);
+                }
+            }
             NewProcess();
         }
 
