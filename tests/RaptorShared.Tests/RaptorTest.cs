@@ -18,13 +18,14 @@ namespace Raptor.Tests
     /// </summary>
     public abstract class RaptorTest : IDisposable
     {
+        private const string RaptorKey = @"Software\BranoNia\Raptor";
         protected static readonly string BinFolder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
 
         protected RaptorTest()
         {
             SetLicence(true, true);
             NewProcess();
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\BranoNia\Raptor", false);
+            Registry.CurrentUser.DeleteSubKeyTree(RaptorKey, false);
             UseFolder("Language", "Language");
             UseFolder("Skin", "Skin");
             UseFolder("DLPlugin", "DLPlugin");
@@ -46,6 +47,7 @@ namespace Raptor.Tests
                 }
             }
             NewProcess();
+            Registry.CurrentUser.DeleteSubKeyTree(RaptorKey, false);
         }
 
         protected static void SetLicence(bool entered, bool unlocked)
