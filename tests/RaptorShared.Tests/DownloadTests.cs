@@ -125,6 +125,9 @@ namespace Raptor.Tests
             RaptorCore.MainTable.MoveUp(new[] { 1, 2 });
             AssertOrder("/b", "/c", "/a", "/d");
             AssertSelected("/b", "/c");
+            Assert.Equal(RaptorSettings.Table.GetRowBackColor("Stopped"), Rows[0].BackColor);
+            Assert.Equal(RaptorSettings.Table.GetRowForeColor("Stopped"), Rows[0].ForeColor);
+            Assert.Equal(RaptorSettings.Table.GetRowFont("Stopped"), Rows[0].TextFont);
 
             RaptorCore.MainTable.MoveDown(new[] { 1 });
             AssertOrder("/b", "/a", "/c", "/d");
