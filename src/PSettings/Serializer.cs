@@ -64,21 +64,21 @@ namespace Raptor.Settings
 			string[] serialized = new string[3];
 			serialized[0] = font.FontFamily.Name;
 			serialized[1] = Convert.ToString(font.Size, CultureInfo.InvariantCulture);
-			serialized[2] = Enum.GetName(typeof(FontStyle), font.Style);
+			serialized[2] = font.Style.ToString();
 			return serialized;
 		}
 		#endregion
 		#region From Serialized To Values
 		public static System.Drawing.Image DeserializeImage(byte[] value)
 		{
-			if (value == null || value.Length == 0)
+			if (value == null || value.Length <= 1)
 				return null;
 			return System.Drawing.Image.FromStream(new MemoryStream(value));
 		}
 
 		public static System.Drawing.Icon DeserializeIcon(byte[] value)
 		{
-			if (value == null || value.Length == 0)
+			if (value == null || value.Length <= 1)
 				return null;
 			return new System.Drawing.Icon(new MemoryStream(value));
 		}

@@ -132,6 +132,7 @@ namespace Raptor.Core
         public void Start(string link, string fileName)
         {
             abortReq = false;
+            thr = new Thread(new ParameterizedThreadStart(Download));
             thr.Start(new string[] { link, fileName });
         }
 

@@ -65,7 +65,7 @@ namespace Raptor.Core
             System.Threading.Thread.Sleep(RaptorSettings.Dialer.DDelay);
             if (RedialDone != null)
                 RedialDone.Invoke(this, EventArgs.Empty);
-            return dialer.ExitCode; ;
+            return dialer.HasExited ? dialer.ExitCode : -1; ;
         }
 
         [EnvironmentPermissionAttribute(SecurityAction.LinkDemand, Unrestricted=true)]
@@ -85,6 +85,7 @@ namespace Raptor.Core
             }
 
             dialer.Exited += new EventHandler(Dial_Finished);
+            waitD.Reset();
             dialer.Start();
             
             if (waitD.WaitOne(RaptorSettings.Dialer.MaxDialTime * 1000, false))
@@ -93,7 +94,7 @@ namespace Raptor.Core
                     DialDone.Invoke(this, EventArgs.Empty);
             }
             
-            return dialer.ExitCode;
+            return dialer.HasExited ? dialer.ExitCode : -1;
         }
 
         [EnvironmentPermissionAttribute(SecurityAction.LinkDemand, Unrestricted=true)]
@@ -113,6 +114,7 @@ namespace Raptor.Core
             }
 
             hangUp.Exited += new EventHandler(HangUp_Finished);
+            waitH.Reset();
             hangUp.Start();
 
             if (waitH.WaitOne(RaptorSettings.Dialer.MaxHangUpTime * 1000, false))
@@ -121,7 +123,7 @@ namespace Raptor.Core
                     HangUpDone.Invoke(this, EventArgs.Empty);
             }
 
-            return hangUp.ExitCode;
+            return hangUp.HasExited ? hangUp.ExitCode : -1;
         }
 
         private static Process InitProc()

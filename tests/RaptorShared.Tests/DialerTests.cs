@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Raptor.Core;
 using Raptor.Settings;
 using Raptor.Shared;
@@ -74,6 +75,28 @@ namespace Raptor.Tests
             Assert.Equal(4, RaptorCore.Dialer.Dial());
             Assert.Equal(4, RaptorCore.Dialer.Redial());
             Assert.Empty(Dialed());
+        }
+
+        [Fact]
+        public void SlowHangUpAndDialTimeOutAndTheNextDialWaitsForItsOwn()
+        {
+            foreach (string[] setting in new[] {
+                new[] { "ExtendedHangUp", "True" }, new[] { "EHangUpCommand", "sleep" }, new[] { "EHangUpArgs", "2" }, new[] { "MaxHangUpTime", "1" },
+                new[] { "ExtendedDial", "True" }, new[] { "EDialCommand", "sleep" }, new[] { "EDialArgs", "2" }, new[] { "MaxDialTime", "1" } })
+            {
+                RaptorSettings.Dialer.SetSetting("Dialer", setting[0], setting[1]);
+            }
+
+            Assert.Equal(-1, RaptorCore.Dialer.HangUp());
+            Assert.Equal(-1, RaptorCore.Dialer.Dial());
+            Assert.Equal(0, _hangUps + _dials);
+
+            // The slow dial has ended since: the next dial still waits for its own process.
+            Thread.Sleep(2500);
+            RaptorSettings.Dialer.SetSetting("Dialer", "EDialCommand", "sh");
+            RaptorSettings.Dialer.SetSetting("Dialer", "EDialArgs", "-c \"sleep 0.5; exit 4\"");
+            Assert.Equal(4, RaptorCore.Dialer.Dial());
+            Assert.Equal(1, _dials);
         }
 
         [Fact]

@@ -225,6 +225,22 @@ namespace Raptor.Tests
         }
 
         [Fact]
+        public void DownloaderStartsAgainAfterADownload()
+        {
+            Server.Files["/files/a.bin"] = Content(3000, 1);
+            Directory.CreateDirectory(Downloads);
+            Type type = typeof(DownCore).Assembly.GetType("Raptor.Core.AsyncDownloader");
+            object downloader = Activator.CreateInstance(type);
+            FieldInfo thread = type.GetField("thr", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (string name in new[] { "a.bin", "b.bin" })
+            {
+                type.GetMethod("Start").Invoke(downloader, new object[] { Server.Link("/files/a.bin"), Path.Combine(Downloads, name) });
+                ((Thread)thread.GetValue(downloader)).Join();
+                Assert.Equal(Server.Files["/files/a.bin"], File.ReadAllBytes(Path.Combine(Downloads, name)));
+            }
+        }
+
+        [Fact]
         public void ExampleDownloadsTheLinksItIsGiven()
         {
             Server.Files["/files/x.bin"] = Content(3000, 6);

@@ -129,6 +129,7 @@ namespace Raptor.Tests
             skin.MainMenuColor = Color.FromArgb(10, 20, 30);
             skin.Separator1Location = new Point(100, 5);
             skin.ToolStripHeigth = 48;
+            skin.DefaultFont = new Font("Tahoma", 8f, FontStyle.Bold | FontStyle.Italic);
             PictureButton start = skin.Start;
             start.Location = new Point(7, 8);
             start.Size = new Size(24, 24);
@@ -145,7 +146,18 @@ namespace Raptor.Tests
             Assert.Equal(new Point(7, 8), dark.Start.Location);
             Assert.Equal(new Size(24, 24), dark.Start.Size);
             Assert.Equal(new Size(16, 16), dark.TrayStatus.Error.Size);
+            Assert.Equal(FontStyle.Bold | FontStyle.Italic, dark.DefaultFont.Style);
             Assert.Null(Skin.Clone(null));
+
+            // A skin without a separator image or an idle icon loads back without them.
+            skin.Separator = null;
+            TrayIcon tray = skin.TrayStatus;
+            tray.Idle = null;
+            skin.TrayStatus = tray;
+            RaptorSkinXml.SaveRaptorSkinXml(file, new RaptorSkinXml(skin));
+            Skin blank = RaptorSkinXml.LoadRaptorSkinXml(file).ToRaptorSkin();
+            Assert.Null(blank.Separator);
+            Assert.Null(blank.TrayStatus.Idle);
         }
     }
 }

@@ -45,6 +45,11 @@ namespace Raptor.Tests
             Assert.Equal("2.00 KB", cells[(int)TableColumns.FileSize]);
             Assert.Equal("50.00  %", cells[(int)TableColumns.Percentage]);
             Assert.Equal("http://host/file.zip", cells[(int)TableColumns.URL]);
+
+            TableRowsCollection rows = new TableRowsCollection();
+            Assert.Null(rows.GetTableRow(row.Link));
+            rows.Add(row);
+            Assert.Same(row, rows.GetTableRow(row.Link));
         }
 
         [Fact]

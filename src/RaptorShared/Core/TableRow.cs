@@ -13,8 +13,9 @@ namespace Raptor.Core
 
         public TableRow GetTableRow(string key)
         {
-            TableRow found;
-            Dictionary.TryGetValue(key, out found);
+            TableRow found = null;
+            if (Dictionary != null)
+                Dictionary.TryGetValue(key, out found);
             return found;
         }
 
