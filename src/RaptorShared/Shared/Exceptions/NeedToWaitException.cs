@@ -1,4 +1,0 @@
-namespace Raptor.Shared
-{
-    using System.Security.Permissions;
-}
