@@ -42,26 +42,20 @@ namespace Raptor.Core
         {
             get
             {
-                bool commnad; 
                 lock (locker)
                 {
-                    commnad = _startCommand;
+                    return _startCommand;
                 }
-
-                return commnad;
             }
         }
         protected object StartParams
         {
             get
             {
-                object startParams;
                 lock (locker)
                 {
-                    startParams = _startParams;
+                    return _startParams;
                 }
-
-                return startParams;
             }
             set
             {
@@ -77,14 +71,10 @@ namespace Raptor.Core
         {
             get
             {
-                bool commnad;
-
                 lock (locker)
                 {
-                    commnad = _exitCommand;
+                    return _exitCommand;
                 }
-
-                return commnad;
             }
             set
             {
@@ -111,12 +101,10 @@ namespace Raptor.Core
 
             get
             {
-                bool stop;
                 lock (locker)
                 {
-                    stop = _stopCommand;
+                    return _stopCommand;
                 }
-                return stop;
             }
         }
 
@@ -125,13 +113,10 @@ namespace Raptor.Core
         {
             get
             {
-                bool boolBusy;
                 lock (blocker)
                 {
-                    boolBusy = _busy;
+                    return _busy;
                 }
-
-                return boolBusy;
             }
             set
             {
@@ -152,8 +137,7 @@ namespace Raptor.Core
             {
                 throw new SecurityException();
             }
-            ThreadStart Threadi = new ThreadStart(this.ThreadManager);
-            _thrManager = new Thread(Threadi);
+            _thrManager = new Thread(ThreadManager);
             _thrManager.Start();
         }
 
@@ -248,8 +232,7 @@ namespace Raptor.Core
                         }
 
                         _startCommand = false;
-                        ParameterizedThreadStart Threadi = new ParameterizedThreadStart(this.WorkThread);
-                        _workThread = new Thread(Threadi);
+                        _workThread = new Thread(WorkThread);
                         _workThread.IsBackground = true;
                         _workThread.Start(StartParams);
                         IsBusy = true;
@@ -341,7 +324,7 @@ namespace Raptor.Core
                 {
                     try
                     {
-                        eventTimer.Change(-1, -1);
+                        eventTimer.Change(Timeout.Infinite, Timeout.Infinite);
                         eventTimer.Dispose();
                         OnEventTimerTick(null);
                     }
