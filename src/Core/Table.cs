@@ -4,7 +4,6 @@ using System.Text;
 using System.Xml.Serialization;
 using System.Security;
 using System.Collections.Specialized;
-using System.Globalization;
 using Raptor.Shared;
 using Raptor.Settings;
 
@@ -22,12 +21,10 @@ namespace Raptor.Core
 		{
 			get
 			{
-				TableRowsCollection var;
 				lock (itemsLocker)
 				{
-					var = items;
+					return items;
 				}
-				return var;
 			}
 			private set
 			{
@@ -187,7 +184,7 @@ namespace Raptor.Core
 			this.CallUpdateTable(selected);
 		}
 
-		private int IsDownloading()
+		private int IndexOfDownloading()
 		{
 			for (int i = 0; i < Items.Count; i++)
 				if (Items[i].Status == TableRowState.Downloading)
@@ -199,7 +196,7 @@ namespace Raptor.Core
 		{
 			lock (locker)
 			{
-				int downloading = IsDownloading();
+				int downloading = IndexOfDownloading();
 				if (downloading == -1)
 					for (int i = 0; i < Items.Count; i++)
 						if (Items[i].Status == state)
@@ -224,7 +221,7 @@ namespace Raptor.Core
 			}
 		}
 
-		private bool TryStartNextW()
+		private bool TryStartNextWaiting()
 		{
 			bool started = false;
 			for (int i = 0; i < Items.Count; i++)
@@ -250,11 +247,11 @@ namespace Raptor.Core
 			bool changed = false;
 			lock (locker)
 			{
-				int row = IsDownloading();
+				int row = IndexOfDownloading();
 				if (row != -1)
 				{
 					Items[row].Status = newState;
-					if (!(TryStartNextW()))
+					if (!(TryStartNextWaiting()))
 						ShowAllDownCompleted();
 					changed = true;
 				}
@@ -277,11 +274,11 @@ namespace Raptor.Core
 				PluginShared.AllDownCompleted();
 		}
 
-		private static TableRowState GetNewStatus(bool now, bool isdown)
+		private static TableRowState GetNewStatus(bool now, bool downloading)
 		{
 			if (!now)
 				return TableRowState.Stopped;
-			if (isdown)
+			if (downloading)
 				return TableRowState.Waiting;
 			return TableRowState.Downloading;
 		}
@@ -326,7 +323,7 @@ namespace Raptor.Core
 					}
 				if (stopped)
 				{
-					if (!(TryStartNextW()))
+					if (!(TryStartNextWaiting()))
 						ShowAllDownCompleted();
 				}
 
@@ -358,7 +355,7 @@ namespace Raptor.Core
 		{
 			lock (locker)
 			{
-				int downloading = IsDownloading();
+				int downloading = IndexOfDownloading();
 				if (downloading == -1)
 				{
 					Items[rows[0]].Status = TableRowState.Downloading;
@@ -398,7 +395,7 @@ namespace Raptor.Core
 				}
 				if (started)
 				{
-					if (!(TryStartNextW()))
+					if (!(TryStartNextWaiting()))
 						this.ShowAllDownCompleted();
 				}
 			}
@@ -423,13 +420,13 @@ namespace Raptor.Core
 			{
 				Items[e.Link].FileSize = e.FileSize;
 				Items[e.Link].Received = e.Received;
-				Items[e.Link].Elapsed = Convert.ToInt64(e.Time, CultureInfo.InvariantCulture);
-				double received = Convert.ToDouble(e.Received, CultureInfo.InvariantCulture);
-				double time = Convert.ToDouble(e.Time, CultureInfo.InvariantCulture);
-				double size = Convert.ToDouble(e.FileSize, CultureInfo.InvariantCulture);
+				Items[e.Link].Elapsed = e.Time;
+				double received = e.Received;
+				double time = e.Time;
+				double size = e.FileSize;
 				Items[e.Link].Speed = received / time;
 				Items[e.Link].Percentage = (float)(received / size);
-				Items[e.Link].Remaining = Convert.ToInt64(((size / received - 1) * time), CultureInfo.InvariantCulture);
+				Items[e.Link].Remaining = Convert.ToInt64((size / received - 1) * time);
 				CallUpdateTableRowText(Items.IndexOf(Items.GetTableRow(e.Link)));
 			}
 		}
@@ -453,13 +450,13 @@ namespace Raptor.Core
 					for (int i = 0; i < Items.Count; i++)
 					{
 						string[] row = Items[i].GetRow();
-						String str = row[1];
+						String status = row[(int)TableColumns.Status];
 						items[i] = new TableItem(row);
-						items[i].BackColor = RaptorSettings.Table.GetRowBackColor(str);
-						items[i].ForeColor = RaptorSettings.Table.GetRowForeColor(str);
-						items[i].TextFont = RaptorSettings.Table.GetRowFont(str);
+						items[i].BackColor = RaptorSettings.Table.GetRowBackColor(status);
+						items[i].ForeColor = RaptorSettings.Table.GetRowForeColor(status);
+						items[i].TextFont = RaptorSettings.Table.GetRowFont(status);
 						if (selectedUrls != null)
-							items[i].IsSelected = urls.Contains(row[8]);
+							items[i].IsSelected = urls.Contains(row[(int)TableColumns.URL]);
 					}
 				}
 				UpdateTableEventArgs e = new UpdateTableEventArgs(items);
@@ -484,7 +481,7 @@ namespace Raptor.Core
 
 		public bool AddDownloads(DownloadInfo[] newItems, bool now, bool error)
 		{
-			bool tmp = !error;
+			bool allAdded = !error;
 			bool wasAdded = false;
 			lock (locker)
 			{
@@ -494,13 +491,13 @@ namespace Raptor.Core
 					info.Link = info.Link.Trim();
 					if (Items.Contains(info.Link))
 					{
-						tmp = false;
+						allAdded = false;
 					}
 					else
 					{
 						TableRow item = new TableRow();
 						if (!downloading)
-							downloading = IsDownloading() != -1;
+							downloading = IndexOfDownloading() != -1;
 						item.Comment = info.Comment;
 						item.FileName = info.FileName;
 						item.Folder = info.Folder;
@@ -523,7 +520,7 @@ namespace Raptor.Core
 			CallUpdateTable(null);
 			if (wasAdded)
 				RaptorCore.Sounds.Add();
-			return tmp;
+			return allAdded;
 		}
 
 	}
