@@ -19,57 +19,57 @@ namespace Raptor.Core
         public string FileName 
         { 
             get { return _fileName; }
-            set { _fileName = value; _row[0] = value; }
+            set { _fileName = value; _row[(int)TableColumns.FileName] = value; }
         }
         public TableRowState Status 
         { 
             get { return _status; }
-            set { _status = value; _row[1] = System.Enum.GetName(typeof(TableRowState), value); }
+            set { _status = value; _row[(int)TableColumns.Status] = System.Enum.GetName(typeof(TableRowState), value); }
         }
         public long FileSize
         {
             get { return _fileSize; }
-            set { _fileSize = value; _row[2] = ConvertSize(value); }
+            set { _fileSize = value; _row[(int)TableColumns.FileSize] = ConvertSize(value); }
         }
         public long Received
         {
             get { return _received; }
-            set { _received = value; _row[3] = ConvertSize(value); }
+            set { _received = value; _row[(int)TableColumns.Received] = ConvertSize(value); }
         }
         public float Percentage
         {
             get { return _percentage; }
-            set { _percentage = value; _row[4] = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00  %}", value); }
+            set { _percentage = value; _row[(int)TableColumns.Percentage] = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00  %}", value); }
         }
         public double Speed
         {
             get { return _speed; }
-            set { _speed = value; _row[5] = ConvertSpeed(value); }
+            set { _speed = value; _row[(int)TableColumns.Speed] = ConvertSpeed(value); }
         }
         public long Elapsed
         {
             get { return _elapsed; }
-            set { _elapsed = value; _row[6] = ConvertTime(value); }
+            set { _elapsed = value; _row[(int)TableColumns.Elapsed] = ConvertTime(value); }
         }
         public long Remaining
         {
             get { return _remaining; }
-            set { _remaining = value; _row[7] = ConvertTime(value); }
+            set { _remaining = value; _row[(int)TableColumns.Remaining] = ConvertTime(value); }
         }
         public string Link
         {
             get { return _link; }
-            set { _link = value; _row[8] = value; }
+            set { _link = value; _row[(int)TableColumns.URL] = value; }
         }
         public string Folder
         {
             get { return _folder; }
-            set { _folder = value; _row[9] = value; }
+            set { _folder = value; _row[(int)TableColumns.Folder] = value; }
         }
         public string Comment
         {
             get { return _comment; }
-            set { _comment = value; _row[10] = value; }
+            set { _comment = value; _row[(int)TableColumns.Comment] = value; }
         }
         public bool Cloned
         {
@@ -81,20 +81,15 @@ namespace Raptor.Core
         {
             if (bytes < 1024)
             {
-                double d = bytes;
-                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00  B}", d);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00  B}", bytes);
             }
             else if (bytes >= 1024 && bytes < 1048576)
             {
-                double d = bytes;
-                d = d / 1024;
-                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00 KB}", d);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00 KB}", bytes / 1024d);
             }
             else
             {
-                double d = bytes;
-                d = d / 1048576;
-                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00 MB}", d);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00 MB}", bytes / 1048576d);
             }
         }
 
