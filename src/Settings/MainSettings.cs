@@ -8,7 +8,7 @@ namespace Raptor.Settings
 {
     public class MainSettings : SettingsBase
     {
-        private const string _tollBar = "ToolBar";
+        private const string _toolBar = "ToolBar";
         private const string _minimizeOnStartup = "MinimizeOnStartup";
         private const string _minimizeOnFormClosing = "MinimizeOnFormClosing";
         private const string _autoDownloadOnStartup = "AutoDownloadOnStartup";
@@ -49,11 +49,11 @@ namespace Raptor.Settings
         {
             get
             {
-                return Convert.ToBoolean(GetSetting(_tollBar, false, true), CultureInfo.InvariantCulture);
+                return Convert.ToBoolean(GetSetting(_toolBar, false, true), CultureInfo.InvariantCulture);
             }
             set
             {
-                SetSetting(_tollBar, value);
+                SetSetting(_toolBar, value);
             }
         }
 
@@ -243,8 +243,7 @@ namespace Raptor.Settings
         {
             get
             {
-                SaveFolderType type = (SaveFolderType)Convert.ToInt32(GetSetting(_folderToSaveType, false, 0), CultureInfo.InvariantCulture);
-                return type;
+                return (SaveFolderType)Convert.ToInt32(GetSetting(_folderToSaveType, false, (int)SaveFolderType.MyDocuments), CultureInfo.InvariantCulture);
             }
             set
             {
@@ -362,8 +361,7 @@ namespace Raptor.Settings
         {
             get
             {
-                ActionOnCompleteAll uslot = (ActionOnCompleteAll)Convert.ToInt32(GetSetting(_actionOnCompleteAll, false, 3), CultureInfo.InvariantCulture);
-                return uslot;
+                return (ActionOnCompleteAll)Convert.ToInt32(GetSetting(_actionOnCompleteAll, false, (int)ActionOnCompleteAll.NoAction), CultureInfo.InvariantCulture);
             }
             set
             {
