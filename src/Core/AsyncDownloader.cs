@@ -28,10 +28,10 @@ namespace Raptor.Core
             Initialize();
         }
 
-        public AsyncDownloader(int bufferSize, int timeout)
+        public AsyncDownloader(int bufferSize, int delay)
         {
             _bufferSize = bufferSize;
-            _delay = timeout;
+            _delay = delay;
             Initialize();
         }
 
@@ -56,7 +56,7 @@ namespace Raptor.Core
         public void Download(object args)
         {
             HttpWebResponse resp = null;
-            Stream str = null;
+            Stream stream = null;
             FileStream fs = null;
             
             try
@@ -73,31 +73,30 @@ namespace Raptor.Core
 
                 req.Proxy = Proxy;
                 resp = (HttpWebResponse)req.GetResponse();
-                str = resp.GetResponseStream();
+                stream = resp.GetResponseStream();
 
-                DownProgressEventArgs pea = new DownProgressEventArgs(link);
-                pea.FileSize = resp.ContentLength;
+                DownProgressEventArgs progress = new DownProgressEventArgs(link);
+                progress.FileSize = resp.ContentLength;
 
                 fs = new FileStream(fileName, FileMode.Create, FileAccess.Write);
 
-                int rr = -1;
+                int read = -1;
                 long total = 0;
-                DateTime dtTime = System.DateTime.Now, dtNow;
-                while (rr != 0)
+                DateTime started = DateTime.Now;
+                while (read != 0)
                 {
-                    rr = str.Read(buffer, 0, _bufferSize);
-                    fs.Write(buffer, 0, rr);
-                    total += rr;
+                    read = stream.Read(buffer, 0, _bufferSize);
+                    fs.Write(buffer, 0, read);
+                    total += read;
 
-                    if (rr != 0)
+                    if (read != 0)
                     {
-                        dtNow = DateTime.Now;
-                        TimeSpan ts = dtNow - dtTime;
+                        TimeSpan ts = DateTime.Now - started;
 
-                        pea.Received = total;
-                        pea.Time = Convert.ToInt32(ts.TotalSeconds);
+                        progress.Received = total;
+                        progress.Time = Convert.ToInt32(ts.TotalSeconds);
                         if (ProgressChanged != null) 
-                            ProgressChanged.Invoke(this, pea); // update
+                            ProgressChanged.Invoke(this, progress); // update
                     }
                     if (abortReq)
                         break;
@@ -122,8 +121,8 @@ namespace Raptor.Core
             {
                 if(fs != null)
                     fs.Close();
-                if(str != null)
-                    str.Close();
+                if(stream != null)
+                    stream.Close();
                 if(resp != null)
                     resp.Close();
             }
