@@ -98,15 +98,15 @@ namespace Raptor.Core
             try
             {
                 // Загружаем определения типов плагина
-                Assembly ass = Assembly.LoadFrom(fileName);
+                Assembly assembly = Assembly.LoadFrom(fileName);
 
                 // Получаем все типы из этой сборки
-                Type[] types = ass.GetTypes();
+                Type[] types = assembly.GetTypes();
 
                 // и ищем среди них плагин с интерфейсом IDLPlugin
                 for (int i = 0; i < types.Length; i++)
                 {
-                    IDLPlugin plugin = ass.CreateInstance(types[i].FullName) as IDLPlugin;
+                    IDLPlugin plugin = assembly.CreateInstance(types[i].FullName) as IDLPlugin;
 
                     if (plugin != null)
                     {

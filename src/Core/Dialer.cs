@@ -65,7 +65,7 @@ namespace Raptor.Core
             System.Threading.Thread.Sleep(RaptorSettings.Dialer.DDelay);
             if (RedialDone != null)
                 RedialDone.Invoke(this, EventArgs.Empty);
-            return dialer.HasExited ? dialer.ExitCode : -1; ;
+            return dialer.HasExited ? dialer.ExitCode : -1;
         }
 
         [EnvironmentPermissionAttribute(SecurityAction.LinkDemand, Unrestricted=true)]

@@ -215,23 +215,23 @@ namespace Raptor.Core
 
         public static RaptorSkinXml LoadRaptorSkinXml(string fileName)
         {
-            XmlSerializer fo = new XmlSerializer(typeof(RaptorSkinXml));
-            FileStream str = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-            TextReader tr = new StreamReader(str, Encoding.UTF8);
-            RaptorSkinXml xsx = (RaptorSkinXml)fo.Deserialize(tr);
-            tr.Close();
-            str.Close();
-            return xsx;
+            XmlSerializer serializer = new XmlSerializer(typeof(RaptorSkinXml));
+            FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
+            TextReader reader = new StreamReader(stream, Encoding.UTF8);
+            RaptorSkinXml skin = (RaptorSkinXml)serializer.Deserialize(reader);
+            reader.Close();
+            stream.Close();
+            return skin;
         }
 
         public static void SaveRaptorSkinXml(string fileName, RaptorSkinXml obj)
         {
-            XmlSerializer fo = new XmlSerializer(typeof(RaptorSkinXml));
-            FileStream str = new FileStream(fileName, FileMode.Create, FileAccess.Write);
-            TextWriter tw = new StreamWriter(str, Encoding.UTF8);
-            fo.Serialize(tw, obj);
-            tw.Close();
-            str.Close();
+            XmlSerializer serializer = new XmlSerializer(typeof(RaptorSkinXml));
+            FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write);
+            TextWriter writer = new StreamWriter(stream, Encoding.UTF8);
+            serializer.Serialize(writer, obj);
+            writer.Close();
+            stream.Close();
         }
     }
 }

@@ -53,7 +53,7 @@ namespace Raptor.Core
         public StatusPanelXml(StatusPanel source)
         {
             _downloading = source.Downloading;
-            _error = source.Error; ;
+            _error = source.Error;
             _idle = source.Idle;
             _location = source.Location;
             _offlineWork = source.OfflineWork;
