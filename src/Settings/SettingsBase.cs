@@ -4,7 +4,7 @@ namespace Raptor.Settings
 {
     public abstract class SettingsBase
     {
-        private SettingsCollection scol;
+        private SettingsCollection _settings;
         /// <summary>
         /// Default setting group, used with GetSetting(string name) and SetSetting(string name, object value)
         /// </summary>
@@ -25,7 +25,7 @@ namespace Raptor.Settings
         {
             if (!SecurityCheck.Unlocked)
                 throw new SecurityException();
-            scol = new SettingsCollection(source);
+            _settings = new SettingsCollection(source);
             _group = group;            
         }
         /// <summary>
@@ -34,11 +34,11 @@ namespace Raptor.Settings
         /// <param name="value"></param>
         public void SetSetting(string group, string name, object value)
         {
-            Setting set = new Setting(group, name, false, value);
-            set.IsModified = true;
+            Setting setting = new Setting(group, name, false, value);
+            setting.IsModified = true;
             lock (locker)
             {
-                scol.SetItem(set);
+                _settings.SetItem(setting);
             }
         }
         /// <summary>
@@ -51,13 +51,13 @@ namespace Raptor.Settings
             object val;
             lock (locker)
             {
-                val = scol.GetSetting(group, name, readOnly);
+                val = _settings.GetSetting(group, name, readOnly);
                 if (val == null)
                 {
                     val = defaultValue;
-                    Setting set = new Setting(group, name, readOnly, defaultValue);
-                    set.IsModified = true;
-                    scol.SetItem(set);
+                    Setting setting = new Setting(group, name, readOnly, defaultValue);
+                    setting.IsModified = true;
+                    _settings.SetItem(setting);
                 }
             }
             return val;
@@ -81,7 +81,7 @@ namespace Raptor.Settings
         }
         public virtual void Close()
         {
-            scol.SaveItems();
+            _settings.SaveItems();
         }
     }
 }
