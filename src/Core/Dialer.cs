@@ -13,8 +13,8 @@ namespace Raptor.Core
         public event EventHandler DialDone;
         public event EventHandler RedialDone;
 
-        EventWaitHandle waitH = new AutoResetEvent(false),
-            waitD = new AutoResetEvent(false);
+        EventWaitHandle hangUpExited = new AutoResetEvent(false),
+            dialExited = new AutoResetEvent(false);
 
         Process hangUp, dialer;
         private bool disposed = false;
@@ -43,8 +43,8 @@ namespace Raptor.Core
             {
                 if (disposing) // Если явное освобождение
                 {
-                    waitD.Close();
-                    waitH.Close();
+                    dialExited.Close();
+                    hangUpExited.Close();
                     if (hangUp != null)
                         hangUp.Dispose();
                     if (dialer != null)
@@ -85,10 +85,10 @@ namespace Raptor.Core
             }
 
             dialer.Exited += new EventHandler(Dial_Finished);
-            waitD.Reset();
+            dialExited.Reset();
             dialer.Start();
             
-            if (waitD.WaitOne(RaptorSettings.Dialer.MaxDialTime * 1000, false))
+            if (dialExited.WaitOne(RaptorSettings.Dialer.MaxDialTime * 1000, false))
             {
                 if (DialDone != null)
                     DialDone.Invoke(this, EventArgs.Empty);
@@ -114,10 +114,10 @@ namespace Raptor.Core
             }
 
             hangUp.Exited += new EventHandler(HangUp_Finished);
-            waitH.Reset();
+            hangUpExited.Reset();
             hangUp.Start();
 
-            if (waitH.WaitOne(RaptorSettings.Dialer.MaxHangUpTime * 1000, false))
+            if (hangUpExited.WaitOne(RaptorSettings.Dialer.MaxHangUpTime * 1000, false))
             {
                 if (HangUpDone != null)
                     HangUpDone.Invoke(this, EventArgs.Empty);
@@ -138,14 +138,14 @@ namespace Raptor.Core
 
         void Dial_Finished(object sender, EventArgs e)
         {
-            if(waitD != null)
-                waitD.Set();
+            if(dialExited != null)
+                dialExited.Set();
         }
 
         void HangUp_Finished(object sender, EventArgs e)
         {
-            if (waitH != null)
-                waitH.Set();
+            if (hangUpExited != null)
+                hangUpExited.Set();
         }
     }
 }

@@ -454,15 +454,15 @@ namespace Raptor.Core
         // Plugin's message of how much time to wait. 
         private void OnPluginCountDown(object sender, PluginAskWaitEventArgs e)
         {
-            string tmpStatus;
-            tmpStatus = RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, "PluginAskToWait");
-            tmpStatus += " ";
-            tmpStatus += Convert.ToString(e.Time.TotalSeconds, CultureInfo.InvariantCulture);
-            tmpStatus += RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, "sec");
-            tmpStatus += "\n";
-            tmpStatus += RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, "ThenDownloadBegin");
+            string status;
+            status = RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, "PluginAskToWait");
+            status += " ";
+            status += Convert.ToString(e.Time.TotalSeconds, CultureInfo.InvariantCulture);
+            status += RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, "sec");
+            status += "\n";
+            status += RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, "ThenDownloadBegin");
 
-            CallStatusBarMessage(StatusPanelState.Orange, tmpStatus);
+            CallStatusBarMessage(StatusPanelState.Orange, status);
 
         }
         //Handler for a message which plugin passes which is to be shown in the statusbar.
@@ -470,10 +470,10 @@ namespace Raptor.Core
         {
             if (e.Show == true)
             {
-                string tmpStatus;
-                tmpStatus = RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, e.Message);
+                string status;
+                status = RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, e.Message);
 
-                CallStatusBarMessage(StatusPanelState.Orange, tmpStatus);
+                CallStatusBarMessage(StatusPanelState.Orange, status);
             }
         }
 

@@ -64,7 +64,7 @@ namespace Raptor.Core
 
         #region Translate
 
-        public string Translate(LanguageBlock xpath, string key)
+        public string Translate(LanguageBlock block, string key)
         {
             if (key == null)
             {
@@ -75,7 +75,7 @@ namespace Raptor.Core
             {
                 XmlNode node =
                     doc.SelectSingleNode(
-                        "RaptorLanguageFile/Block[@name=\"" + Enum.GetName(typeof (LanguageBlock), xpath) + "\"]/Item[@key = \"" +
+                        "RaptorLanguageFile/Block[@name=\"" + Enum.GetName(typeof (LanguageBlock), block) + "\"]/Item[@key = \"" +
                         key + "\"]");
 
                 if (node == null)

@@ -7,21 +7,21 @@ namespace Raptor.Core
     /// </summary>
     public class TableItem
     {
-        private string[] _rows;
+        private string[] _row;
         private Color _backColor;
         private Color _foreColor;
         private Font _textFont;
         private bool _selected;
 
-        public TableItem(string[] rows)
+        public TableItem(string[] row)
         {
-            _rows = rows;
+            _row = row;
         }
 
         /// <summary> Возвращает строки таблицы в формете масива текста. </summary>
         public string[] GetRow()
         {
-            return _rows;
+            return _row;
         }
 
         public Color BackColor
