@@ -405,7 +405,7 @@ namespace Raptor.Core
                 #region Waitng for start downloading.
                 for (int count = (int)time.TotalMinutes; count > 0; count--)
                 {
-                    for (int count2 = 0; count2 < 60; count2++)
+                    for (int second = 0; second < 60; second++)
                     {
                         string text = RaptorCore.LanguageManager.CurrentItem.Translate(LanguageBlock.Messages, messageKey);
                         text += "\n";
