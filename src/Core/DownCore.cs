@@ -318,7 +318,10 @@ namespace Raptor.Core
             finally
             {
                 if (downloader != null)
+                {
+                    downloader.DownloadCompleted -= OnDownloadFileCompleted;
                     downloader.Stop();
+                }
 
                 if (eventTimer != null)
                 {
