@@ -62,27 +62,28 @@ namespace Raptor.Settings
         {
             get
             {
-                if ((string)
-                    Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true).
-                    GetValue("Raptor") == Application.ExecutablePath)
+                using (RegistryKey run = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true))
                 {
-                    return true;
+                    if ((string)run.GetValue("Raptor") == Application.ExecutablePath)
+                    {
+                        return true;
+                    }
+                    run.DeleteValue("Raptor", false);
+                    return false;
                 }
-                Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true).
-                  DeleteValue("Raptor", false);
-                return false;
             }
             set
             {
-                if (value == true)
+                using (RegistryKey run = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true))
                 {
-                    Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true).
-                        SetValue("Raptor", Application.ExecutablePath);
-                }
-                else
-                {
-                    Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true).
-                      DeleteValue("Raptor", false);
+                    if (value == true)
+                    {
+                        run.SetValue("Raptor", Application.ExecutablePath);
+                    }
+                    else
+                    {
+                        run.DeleteValue("Raptor", false);
+                    }
                 }
             }
         }

@@ -16,7 +16,7 @@ namespace Raptor.Settings
 			object val;
 			lock (locker)
 			{
-				key = Registry.CurrentUser.CreateSubKey(raptorRootKey + "\\" + group, RegistryKeyPermissionCheck.ReadSubTree);
+				RegistryKey key = Registry.CurrentUser.CreateSubKey(raptorRootKey + "\\" + group, RegistryKeyPermissionCheck.ReadSubTree);
 				val = key.GetValue(name, null);
 				key.Close();
 			}
@@ -31,7 +31,7 @@ namespace Raptor.Settings
 				return;
 			lock (locker)
 			{
-				key = Registry.CurrentUser.CreateSubKey(raptorRootKey + "\\" + setting.SettingsGroup, RegistryKeyPermissionCheck.ReadWriteSubTree);
+				RegistryKey key = Registry.CurrentUser.CreateSubKey(raptorRootKey + "\\" + setting.SettingsGroup, RegistryKeyPermissionCheck.ReadWriteSubTree);
 				key.SetValue(setting.Name, setting.Value);
 				key.Flush();
 				key.Close();

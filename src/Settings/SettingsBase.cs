@@ -81,7 +81,10 @@ namespace Raptor.Settings
         }
         public virtual void Close()
         {
-            _settings.SaveItems();
+            lock (locker)
+            {
+                _settings.SaveItems();
+            }
         }
     }
 }

@@ -54,14 +54,25 @@ namespace Raptor.Settings
 		{
 			if (this.Count == 0)
 				return;
-			// More efficient to open a single connection to write all items
+			// More efficient to open a single connection to write all items of a group
 			_source.BeginSaveSettings(this[0].SettingsGroup);
-			for (int i = 0; i < this.Count; i++)
+			try
 			{
-				if (this[i].IsModified == true)
-					_source.SaveSetting(this[i]);
+				for (int i = 0; i < this.Count; i++)
+				{
+					if (i > 0 && this[i].SettingsGroup != this[i - 1].SettingsGroup)
+					{
+						_source.EndSaveSettings();
+						_source.BeginSaveSettings(this[i].SettingsGroup);
+					}
+					if (this[i].IsModified == true)
+						_source.SaveSetting(this[i]);
+				}
 			}
-			_source.EndSaveSettings();
+			finally
+			{
+				_source.EndSaveSettings();
+			}
 		}
 
 		public void RemoveItem(string key)

@@ -42,12 +42,14 @@ namespace Raptor.Tests
             RaptorSettings.Dialer.ConnectionName = "Provider";
             RaptorSettings.Main.ActionOnCompleteAll = ActionOnCompleteAll.StandBy;
             RaptorSettings.Table.SetSetting("Table", "Waiting_TextFont", new string[] { "Arial", "10", "Bold" });
+            RaptorSettings.Sound.SetSetting("Dialer", "UserName", "user");
             RaptorSettings.SaveToSource();
             NewProcess();
 
             Assert.False(RaptorSettings.Sound.UseSounds);
             Assert.Equal(8080, RaptorSettings.Connection.ProxyPort);
             Assert.Equal("Provider", RaptorSettings.Dialer.ConnectionName);
+            Assert.Equal("user", RaptorSettings.Dialer.UserName);
             Assert.Equal(ActionOnCompleteAll.StandBy, RaptorSettings.Main.ActionOnCompleteAll);
             Assert.Equal(FontStyle.Bold, RaptorSettings.Table.GetRowFont("Waiting").Style);
             Assert.Equal(10f, RaptorSettings.Table.GetRowFont("Waiting").Size);
