@@ -106,6 +106,8 @@ namespace Raptor.Core
                 // и ищем среди них плагин с интерфейсом IDLPlugin
                 for (int i = 0; i < types.Length; i++)
                 {
+                    if (types[i].IsAbstract || !typeof(IDLPlugin).IsAssignableFrom(types[i]))
+                        continue;
                     IDLPlugin plugin = assembly.CreateInstance(types[i].FullName) as IDLPlugin;
 
                     if (plugin != null)

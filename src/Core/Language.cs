@@ -111,9 +111,9 @@ namespace Raptor.Core
         {
             Language l = new Language();
             l.doc = (XmlDocument)doc.Clone();
-            l._name = string.Copy(_name);
-            l._fileName = string.Copy(_fileName);
-            l._about = string.Copy(_about);
+            l._name = _name;
+            l._fileName = _fileName;
+            l._about = _about;
 
             return l;
         }

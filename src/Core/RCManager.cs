@@ -136,7 +136,6 @@ namespace Raptor.Core
                             return true;
                         }
                     }
-                    FolderLwt = folderLwt;
                     fileNames = Directory.GetFiles(Application.StartupPath +
                         @"\" + Folder, Extention, SearchOption.TopDirectoryOnly);
                 }
@@ -148,6 +147,7 @@ namespace Raptor.Core
                     throw new FileNotFoundException("NoItemsInFolder");
                 FillCollections(fileNames);
                 SaveCollections();
+                FolderLwt = folderLwt;
             }
             catch (IOException ioe)
             {
@@ -236,7 +236,7 @@ namespace Raptor.Core
                     _currentItem = items[name];
                 }                
                 // current item is changed set name
-                Name = name;
+                Name = _currentItem.Name;
             }
             catch (FileLoadException)
             {

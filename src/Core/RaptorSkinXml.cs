@@ -218,10 +218,15 @@ namespace Raptor.Core
             XmlSerializer serializer = new XmlSerializer(typeof(RaptorSkinXml));
             FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             TextReader reader = new StreamReader(stream, Encoding.UTF8);
-            RaptorSkinXml skin = (RaptorSkinXml)serializer.Deserialize(reader);
-            reader.Close();
-            stream.Close();
-            return skin;
+            try
+            {
+                return (RaptorSkinXml)serializer.Deserialize(reader);
+            }
+            finally
+            {
+                reader.Close();
+                stream.Close();
+            }
         }
 
         public static void SaveRaptorSkinXml(string fileName, RaptorSkinXml obj)
@@ -229,9 +234,15 @@ namespace Raptor.Core
             XmlSerializer serializer = new XmlSerializer(typeof(RaptorSkinXml));
             FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write);
             TextWriter writer = new StreamWriter(stream, Encoding.UTF8);
-            serializer.Serialize(writer, obj);
-            writer.Close();
-            stream.Close();
+            try
+            {
+                serializer.Serialize(writer, obj);
+            }
+            finally
+            {
+                writer.Close();
+                stream.Close();
+            }
         }
     }
 }

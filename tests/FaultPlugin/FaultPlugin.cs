@@ -5,6 +5,11 @@ using Raptor.Shared;
 
 namespace Raptor.Tests
 {
+    /// <summary> A type of the plug-in's file that is not a plug-in, ahead of it. </summary>
+    public abstract class FaultAnswer
+    {
+    }
+
     /// <summary>
     /// The tests' own plug-in for links holding "/fault/": it reads the link's page, a comma-separated list of answers,
     /// one an ask (the last repeats): an exception to throw, "talk" to raise CountDown and SendMessage, or the path of the file.

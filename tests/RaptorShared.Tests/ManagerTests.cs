@@ -46,6 +46,9 @@ namespace Raptor.Tests
             Assert.Equal("Herunterladen...", manager.CurrentItem.Translate(LanguageBlock.Messages, "Downloading"));
             Assert.Null(manager.CurrentItem.Translate(LanguageBlock.Messages, "NoSuchKey"));
             Assert.Null(manager.CurrentItem.Translate(LanguageBlock.Error, "Downloading"));
+
+            manager.SelectItem("Klingon");
+            Assert.Equal(manager.CurrentItem.Name, manager.Name);
         }
 
         [Fact]
@@ -84,9 +87,14 @@ namespace Raptor.Tests
         [Fact]
         public void FolderWithoutLanguagesCantGiveACollection()
         {
+            LanguageManager manager = RaptorCore.LanguageManager;
             foreach (string file in Directory.GetFiles(Languages))
                 File.Delete(file);
+            Directory.SetLastWriteTime(Languages, DateTime.Now.AddMinutes(1));
 
+            Assert.False(manager.GetCollection(false, false));
+            Assert.False(manager.GetCollection(false, false));
+            NewProcess();
             Assert.Equal("CantGetCollection", Assert.Throws<IOException>(() => RaptorCore.LanguageManager).Message);
         }
 
@@ -105,6 +113,7 @@ namespace Raptor.Tests
             Assert.Equal(file, copy.FileName);
             Assert.Equal(english.Translate(LanguageBlock.Messages, "AllDownCompleted"), copy.Translate(LanguageBlock.Messages, "AllDownCompleted"));
             Assert.Null(Language.Clone(null));
+            Assert.Null(Language.Clone(new Language()).Name);
         }
 
         [Fact]
@@ -158,6 +167,11 @@ namespace Raptor.Tests
             Skin blank = RaptorSkinXml.LoadRaptorSkinXml(file).ToRaptorSkin();
             Assert.Null(blank.Separator);
             Assert.Null(blank.TrayStatus.Idle);
+
+            // A malformed skin file fails to load and can be written again.
+            File.WriteAllText(file, "<RaptorSkinXml>");
+            Assert.Throws<InvalidOperationException>(() => RaptorSkinXml.LoadRaptorSkinXml(file));
+            RaptorSkinXml.SaveRaptorSkinXml(file, new RaptorSkinXml(skin));
         }
     }
 }
