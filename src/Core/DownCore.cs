@@ -234,8 +234,8 @@ namespace Raptor.Core
                         _startCommand = false;
                         _workThread = new Thread(WorkThread);
                         _workThread.IsBackground = true;
-                        _workThread.Start(StartParams);
                         IsBusy = true;
+                        _workThread.Start(StartParams);
                     }
                     #endregion
                 }

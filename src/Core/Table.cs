@@ -50,9 +50,15 @@ namespace Raptor.Core
 			XmlSerializer xs = new XmlSerializer(typeof(TableRowsCollection));
 			FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
 			TextWriter w = new StreamWriter(fs, Encoding.UTF8);
-			xs.Serialize(w, Items);
-			w.Close();
-			fs.Close();
+			try
+			{
+				xs.Serialize(w, Items);
+			}
+			finally
+			{
+				w.Close();
+				fs.Close();
+			}
 		}
 
 		public void LoadItems()
@@ -63,9 +69,15 @@ namespace Raptor.Core
 			XmlSerializer xs = new XmlSerializer(typeof(TableRowsCollection));
 			FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read);
 			TextReader r = new StreamReader(fs, Encoding.UTF8);
-			Items = ((TableRowsCollection)(xs.Deserialize(r)));
-			r.Close();
-			fs.Close();
+			try
+			{
+				Items = ((TableRowsCollection)(xs.Deserialize(r)));
+			}
+			finally
+			{
+				r.Close();
+				fs.Close();
+			}
 			CallUpdateTable(null);
 		}
 
@@ -416,18 +428,21 @@ namespace Raptor.Core
 
 		public void OnDownloadProgressChanged(object sender, DownProgressEventArgs e)
 		{
-			if (Items.Contains(e.Link))
+			lock (locker)
 			{
-				Items[e.Link].FileSize = e.FileSize;
-				Items[e.Link].Received = e.Received;
-				Items[e.Link].Elapsed = e.Time;
-				double received = e.Received;
-				double time = e.Time;
-				double size = e.FileSize;
-				Items[e.Link].Speed = received / time;
-				Items[e.Link].Percentage = (float)(received / size);
-				Items[e.Link].Remaining = Convert.ToInt64((size / received - 1) * time);
-				CallUpdateTableRowText(Items.IndexOf(Items.GetTableRow(e.Link)));
+				if (Items.Contains(e.Link))
+				{
+					Items[e.Link].FileSize = e.FileSize;
+					Items[e.Link].Received = e.Received;
+					Items[e.Link].Elapsed = e.Time;
+					double received = e.Received;
+					double time = e.Time;
+					double size = e.FileSize;
+					Items[e.Link].Speed = received / time;
+					Items[e.Link].Percentage = (float)(received / size);
+					Items[e.Link].Remaining = Convert.ToInt64((size / received - 1) * time);
+					CallUpdateTableRowText(Items.IndexOf(Items.GetTableRow(e.Link)));
+				}
 			}
 		}
 

@@ -145,6 +145,10 @@ namespace Raptor.Tests
             {
                 Assert.Equal(RaptorCore.MainTable.Items[i].GetRow(), loaded.Items[i].GetRow());
             }
+
+            File.WriteAllText(RaptorSettings.Table.ListFileName, "<broken");
+            Assert.Throws<InvalidOperationException>(() => loaded.LoadItems());
+            RaptorCore.MainTable.SaveItems();
         }
 
         private void AssertOrder(params string[] paths)
