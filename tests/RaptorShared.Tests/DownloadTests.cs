@@ -57,6 +57,8 @@ namespace Raptor.Tests
         public void NotFoundEndsInErrorAndErrorsAreRestarted()
         {
             RaptorCore.MainTable.AddDownloads(Links("/missing.bin"), true, false);
+            // The row stands in Error for a moment before it is restarted: wait for its second error.
+            WaitUntil(() => Errors == 2);
             WaitIdle();
 
             // ReloadErrors restarts the errors once when all downloads end.
